@@ -130,7 +130,7 @@ namespace SOLNONEX.Firearm
         /// Behaviors of any other type are ignored, and an entry with no behaviors adds nothing, so
         /// calling this with no entries returns true.
         /// </summary>
-        private bool ValidateForm(params Entry[] entries)
+        internal static bool ValidateForm(params Entry[] entries)
         {
             List<bool> validation = new List<bool>();
 

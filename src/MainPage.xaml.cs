@@ -88,6 +88,7 @@ namespace SOLNONEX.Firearm
 										UserPassword = chkSaveLogonData.IsChecked ? txtPassword.Text : new UserAccount ().UserPassword,
 										SaveLogonData = chkSaveLogonData.IsChecked ? true : new UserAccount ().SaveLogonData
 									}));
+								await DependencyService.Get<ISaveAndLoad>().SaveTextAsync ("UserToken.data", JsonConvert.SerializeObject (App.Token));
 								await Navigation.PushAsync (new MenuPage ());
 							} else {
 								DependencyService.Get<ISaveAndLoad>().SaveText ("UserData.data", JsonConvert.SerializeObject (
@@ -96,9 +97,12 @@ namespace SOLNONEX.Firearm
 										UserPassword = chkSaveLogonData.IsChecked ? txtPassword.Text : new UserAccount ().UserPassword,
 										SaveLogonData = chkSaveLogonData.IsChecked ? true : new UserAccount ().SaveLogonData
 									}));
+								DependencyService.Get<ISaveAndLoad>().SaveText ("UserToken.data", JsonConvert.SerializeObject (App.Token));
 								await Navigation.PushAsync (new MenuPage ());
 							}
 
+						} else {
+							await DisplayAlert ("Uwaga", "Podany Email lub Hasło nie są prawidłowe.", "OK");
 						}
 					} catch (Exception ex) {
 						await DisplayAlert ("Uwaga", "Podany Email lub Hasło nie są prawidłowe.", "OK");

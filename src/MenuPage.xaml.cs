@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using SOLNONEX.Firearm.Services.Web;
@@ -80,6 +81,8 @@ namespace SOLNONEX.Firearm
             if (App.Token == null)
             {
                 LogoutButton.IsVisible = false;
+                BlackBackground.IsVisible = true;
+                Popup.IsVisible = true;
             }
             LoaderView.IsVisible = true;
             TapGestureRecognizer tapBackButton = new TapGestureRecognizer();
@@ -101,11 +104,15 @@ namespace SOLNONEX.Firearm
             TestExamButton.GestureRecognizers.Add(tapRecognizer2);
 
             TapGestureRecognizer tapLogoRecognizer = new TapGestureRecognizer();
-            // Logging out asks for confirmation first and clears only the in-memory token.
+            // Logging out asks for confirmation first and clears both the in-memory and the saved token.
             tapLogoRecognizer.Tapped += async (s, e) => {
                 if (await DisplayAlert("Pytanie", "Czy chcesz się wylogować?", "Tak", "Nie"))
                 {
                     App.Token = null;
+                    if (DependencyService.Get<ISaveAndLoad>().IsAcync())
+                        await DependencyService.Get<ISaveAndLoad>().SaveTextAsync("UserToken.data", "");
+                    else
+                        DependencyService.Get<ISaveAndLoad>().SaveText("UserToken.data", "");
                     LogoutButton.IsVisible = false;
                 }
             };

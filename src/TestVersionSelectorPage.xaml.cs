@@ -86,7 +86,7 @@ namespace SOLNONEX.Firearm
 				// App.Token.access_token, which relies on this check.
 				if(App.Token == null)
 				{
-					await Navigation.PushAsync(new LoginPage());
+					await Navigation.PushAsync(new MainPage());
 				}
 				else
 				{
@@ -161,7 +161,7 @@ namespace SOLNONEX.Firearm
 			{
 				if(App.Token == null)
 				{
-					await Navigation.PushAsync(new LoginPage());
+					await Navigation.PushAsync(new MainPage());
 				}
 				else
 				{
@@ -240,7 +240,7 @@ namespace SOLNONEX.Firearm
 			{
 				if(App.Token == null)
 				{
-					await Navigation.PushAsync(new LoginPage());
+					await Navigation.PushAsync(new MainPage());
 				}
 				else
 				{

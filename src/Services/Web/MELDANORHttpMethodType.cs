@@ -1,0 +1,8 @@
+namespace SOLNONEX.Firearm.Services.Web
+{
+    public enum MELDANORHttpMethodType
+    {
+        Get,
+        Post
+    }
+}
