@@ -97,6 +97,15 @@ namespace SOLNONEX.Firearm.Tests
             AssertTop<MainPage>();
         }
 
+        /// <summary>Fills the registration page and taps its button.</summary>
+        public void FillRegistration(string login, string password, string passwordSecond)
+        {
+            Type("txtLogin", login);
+            Type("txtPassword", password);
+            Type("txtPasswordSecond", passwordSecond);
+            Tap("Zarejestruj");
+        }
+
         public void LogIn(string login, string password)
         {
             Type("txtLogin", login);

@@ -34,10 +34,7 @@ namespace SOLNONEX.Firearm.Tests
             session.Tap("lblRegistrationText");
             session.AssertTop<RegistrationPage>();
 
-            session.Type("txtLogin", "to-nie-email");
-            session.Type("txtPassword", "tajne12");
-            session.Type("txtPasswordSecond", "tajne12");
-            session.Tap("Zarejestruj");
+            session.FillRegistration("to-nie-email", "tajne12", "tajne12");
             session.Alert("Popraw błędy walidacji.");
 
             session.Type("txtLogin", "nowy@example.pl");

@@ -61,14 +61,9 @@ namespace SOLNONEX.Firearm.Tests
             using var session = new AppSession();
             session.Start();
             session.Push(new RegistrationPage());
-            session.Type("txtLogin", "jan@example.pl");
-            session.Type("txtPassword", "krotk");
-            session.Type("txtPasswordSecond", "krotk");
-            session.Tap("Zarejestruj");
+            session.FillRegistration("jan@example.pl", "krotk", "krotk");
             session.Alert("Popraw błędy walidacji.");
-            session.Type("txtPassword", "dlugie123");
-            session.Type("txtPasswordSecond", "dlugie124");
-            session.Tap("Zarejestruj");
+            session.FillRegistration("jan@example.pl", "dlugie123", "dlugie124");
             session.Alert("Popraw błędy walidacji.");
             AppSession.Register("jan@example.pl", "dlugie123");
 
@@ -104,10 +99,7 @@ namespace SOLNONEX.Firearm.Tests
             AppSession.Register("zajety@example.pl", "haslo123");
             session.Start();
             session.Push(new RegistrationPage());
-            session.Type("txtLogin", "zajety@example.pl");
-            session.Type("txtPassword", "haslo123");
-            session.Type("txtPasswordSecond", "haslo123");
-            session.Tap("Zarejestruj");
+            session.FillRegistration("zajety@example.pl", "haslo123", "haslo123");
             session.Alert("Konto o podanym adresie email już istnieje.");
 
             Environment.SetEnvironmentVariable("SOLNONEX_API_URL", "http://127.0.0.1:1/");
