@@ -4,9 +4,9 @@ using SOLNONEX.Firearm.Services.Storage;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace SOLNONEX.Firearm
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
         /// <summary>

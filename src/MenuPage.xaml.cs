@@ -76,8 +76,8 @@ namespace SOLNONEX.Firearm
                 await TryLogin();
             }).Wait();
 
-            // Only hides the icon here; it stays visible by its XAML default when a token was
-            // restored.
+            // Without a restored token the icon is hidden and the welcome popup shown; with one the
+            // icon stays visible by its XAML default.
             if (App.Token == null)
             {
                 LogoutButton.IsVisible = false;

@@ -20,7 +20,7 @@ namespace SOLNONEX.Firearm
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return ((T)value).Equals(TrueObject);
+            throw new NotSupportedException();
         }
     }
 }

@@ -29,7 +29,6 @@ namespace SOLNONEX.Firearm.PhoneHost
             Device.PlatformServices = new HostPlatformServices(_loop, output);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => _alerts.Add(alert));
-            Xamarin.Forms.Application.Current = null;
             Run(() => App = new App());
         }
 
