@@ -20,7 +20,7 @@ namespace SOLNONEX.Firearm.ApiServer
             _banks = banks;
         }
 
-        public static string NewSecret(int bytes)
+        private static string NewSecret(int bytes)
         {
             return Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
         }
