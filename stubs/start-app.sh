@@ -5,10 +5,10 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 url="${SOLNONEX_API_URL:-http://127.0.0.1:5000/}"
 dotnet build SOLNONEX.Firearm.sln -v q -nologo
-dotnet run --no-build --project stubs/ApiServer -- --urls "${url%/}" &
+dotnet run --no-build --project stubs/ApiServer -- --urls "${url%/}" --Logging:LogLevel:Default Warning &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
-until curl -s -o /dev/null "${url}token" -X POST; do
+until curl -s -o /dev/null "$url"; do
   kill -0 $server 2>/dev/null || { echo "the API server did not start" >&2; exit 1; }
   sleep 0.2
 done

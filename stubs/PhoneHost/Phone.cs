@@ -1,5 +1,6 @@
 // Stand-in for the phone platform: starts the app's own App, does what a platform's renderers do when
 // the top page changes, shows alerts, prints the screen as text and takes typed taps.
+using System.Reflection;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -9,6 +10,10 @@ namespace SOLNONEX.Firearm.PhoneHost
     public class Phone
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
+
+        /// <summary>Xamarin.Forms' named colours, to print a button's background by its name.</summary>
+        private static readonly FieldInfo[] ColorFields = typeof(Color).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .Where(f => f.FieldType == typeof(Color)).ToArray();
 
         private readonly UiLoop _loop;
         private readonly List<AlertArguments> _alerts = new List<AlertArguments>();
@@ -219,6 +224,13 @@ namespace SOLNONEX.Firearm.PhoneHost
             }
         }
 
+        /// <summary>" Red" for a background set to a named colour, else nothing.</summary>
+        private static string ColorName(Color color)
+        {
+            var field = color == Color.Default ? null : ColorFields.FirstOrDefault(f => (Color)f.GetValue(null) == color);
+            return field == null ? "" : " " + field.Name;
+        }
+
         private static string Describe(Element element)
         {
             switch (element)
@@ -230,9 +242,9 @@ namespace SOLNONEX.Firearm.PhoneHost
                     var value = entry.Text ?? "";
                     return entry.StyleId + ": " + (entry.IsPassword ? new string('*', value.Length) : value);
                 case Button button:
-                    return "[" + button.Text + "]";
+                    return "[" + button.Text + "]" + ColorName(button.BackgroundColor);
                 case CustomButton customButton:
-                    return "[" + customButton.Text + "]";
+                    return "[" + customButton.Text + "]" + ColorName(customButton.BackgroundColor);
                 case CustomCheckbox checkbox:
                     return (checkbox.IsChecked ? "[x] " : "[ ] ") + checkbox.Text;
                 case CustomLoader _:

@@ -26,7 +26,9 @@ namespace SOLNONEX.Firearm.Tests
 
         public StringWriter Mail { get; } = new StringWriter();
         public StringWriter Opened { get; } = new StringWriter();
-        public string DataFolder { get; } = Directory.CreateTempSubdirectory("solnonex-").FullName;
+        private readonly string _tempFolder = Directory.CreateTempSubdirectory("solnonex-").FullName;
+        /// <summary>The local data folder; it does not exist until the app saves a file, as on a new device.</summary>
+        public string DataFolder => Path.Combine(_tempFolder, "data");
         public Phone Phone { get; private set; }
 
         public AppSession()
@@ -69,6 +71,13 @@ namespace SOLNONEX.Firearm.Tests
 
         public string File(string name) => System.IO.File.ReadAllText(Path.Combine(DataFolder, name));
 
+        /// <summary>Puts a file into the data folder as the app would have saved it.</summary>
+        public void Seed(string name, object value)
+        {
+            Directory.CreateDirectory(DataFolder);
+            System.IO.File.WriteAllText(Path.Combine(DataFolder, name), JsonConvert.SerializeObject(value));
+        }
+
         public static RegistrationViewModel Register(string login, string password)
         {
             var model = new RegistrationViewModel { Login = login, Password = password, PasswordSecond = password };
@@ -84,7 +93,7 @@ namespace SOLNONEX.Firearm.Tests
         {
             Register(login, "haslo123");
             var token = Call(() => new AccountWebService().GetToken(login, "haslo123"));
-            System.IO.File.WriteAllText(Path.Combine(DataFolder, "UserToken.data"), JsonConvert.SerializeObject(token));
+            Seed("UserToken.data", token);
             return Start();
         }
 
@@ -120,7 +129,7 @@ namespace SOLNONEX.Firearm.Tests
             SynchronizationContext.SetSynchronizationContext(_previousContext);
             Task.Run(() => _server.StopAsync()).GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("SOLNONEX_API_URL", null);
-            Directory.Delete(DataFolder, true);
+            Directory.Delete(_tempFolder, true);
         }
     }
 }

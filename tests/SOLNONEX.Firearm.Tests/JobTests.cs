@@ -139,7 +139,7 @@ namespace SOLNONEX.Firearm.Tests
 
             var token = AppSession.Call(() => new AccountWebService().GetToken("ola@example.pl", "tajne12"));
             token.expirationDate = DateTime.Now.AddMinutes(-1);
-            File.WriteAllText(Path.Combine(session.DataFolder, "UserToken.data"), JsonConvert.SerializeObject(token));
+            session.Seed("UserToken.data", token);
             session.Start();
             Assert.Null(App.Token);
             Assert.DoesNotContain("<LogoutButton>", session.Screen);
@@ -208,9 +208,12 @@ namespace SOLNONEX.Firearm.Tests
             session.AssertTop<QuestionDetailsPage>();
             Assert.Contains("ĆWICZENIA (1/" + count + ")", session.Screen);
             var correct = ((QuestionsViewModel)session.Phone.Top.BindingContext).CorrectAnswer;
-            session.Tap(correct == "A" ? "B" : "A");
+            var wrong = correct == "A" ? "B" : "A";
+            session.Tap(wrong);
             session.Tap("NASTĘPNE");
             session.Alert("Zaznacz prawidłową odpowiedź.");
+            Assert.Contains("[" + wrong + "] Red\n", session.Screen);
+            Assert.Contains("[" + correct + "] DarkGreen\n", session.Screen);
             session.Tap(correct);
             session.Tap("NASTĘPNE");
             Assert.Contains("ĆWICZENIA (2/" + count + ")", session.Screen);

@@ -133,7 +133,7 @@ namespace SOLNONEX.Firearm.Tests
         {
             using var session = new AppSession();
             var cached = Enumerable.Range(1, 2).Select(i => Question("Z pamięci")).ToList();
-            File.WriteAllText(Path.Combine(session.DataFolder, "CollectorsPermissionQuestions.data"), JsonConvert.SerializeObject(cached));
+            session.Seed("CollectorsPermissionQuestions.data", cached);
             session.StartLoggedIn();
             session.Tap("TestAllQuestionsButton");
             session.Tap("TestType1Button");

@@ -41,7 +41,7 @@ namespace SOLNONEX.Firearm.Services.Storage
 
         private static string GetPath(string filename)
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), filename);
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), filename);
         }
     }
 }
