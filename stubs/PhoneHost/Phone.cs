@@ -227,7 +227,7 @@ namespace SOLNONEX.Firearm.PhoneHost
         /// <summary>" Red" for a background set to a named colour, else nothing.</summary>
         private static string ColorName(Color color)
         {
-            var field = color == Color.Default ? null : ColorFields.FirstOrDefault(f => (Color)f.GetValue(null) == color);
+            var field = ColorFields.FirstOrDefault(f => (Color)f.GetValue(null) == color);
             return field == null ? "" : " " + field.Name;
         }
 
