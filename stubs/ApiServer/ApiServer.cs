@@ -1,5 +1,5 @@
 // Stand-in for the app's web API, which can't be had here: every route that the app's services call,
-// answered from the in-memory Store. Build is callable from the tests with their own address.
+// answered from the Store. Build is callable from the tests with their own address.
 using System.Text.Json;
 
 namespace SOLNONEX.Firearm.ApiServer
@@ -25,8 +25,8 @@ namespace SOLNONEX.Firearm.ApiServer
         };
 
         /// <summary>
-        /// Builds the server for the given arguments (such as --urls); sent codes are written to mail,
-        /// the console when it is null.
+        /// Builds the server for the given arguments (such as --urls, and --StoreFile for a file that keeps
+        /// the accounts and tokens); sent codes are written to mail, the console when it is null.
         /// </summary>
         public static WebApplication Build(string[] args, TextWriter mail = null)
         {
@@ -34,7 +34,7 @@ namespace SOLNONEX.Firearm.ApiServer
             var builder = WebApplication.CreateBuilder(args);
             builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
             var app = builder.Build();
-            var store = new Store(LoadBanks());
+            var store = new Store(LoadBanks(), app.Configuration["StoreFile"]);
 
             app.MapPost("/token", async (HttpRequest request) =>
             {

@@ -1,5 +1,7 @@
-// Stand-in for the app's web API: its users, tokens, question banks and messages, kept in memory.
+// Stand-in for the app's web API: its users, tokens, question banks and messages, kept in memory;
+// the accounts and tokens also in a file when one is given.
 using System.Security.Cryptography;
+using System.Text.Json;
 
 namespace SOLNONEX.Firearm.ApiServer
 {
@@ -14,10 +16,34 @@ namespace SOLNONEX.Firearm.ApiServer
         private readonly Dictionary<string, List<QuestionModel>> _banks;
         private readonly Dictionary<(int, int), string> _devices = new Dictionary<(int, int), string>();
         private readonly List<Message> _messages = new List<Message>();
+        private readonly string _file;
 
-        public Store(Dictionary<string, List<QuestionModel>> banks)
+        /// <summary>The accounts and tokens that a store file holds.</summary>
+        private class Saved
+        {
+            public Dictionary<string, string> Passwords { get; set; }
+            public Dictionary<string, DateTime> Tokens { get; set; }
+        }
+
+        /// <summary>A store with the given banks; with a file, its accounts and tokens are loaded from it and saved to it.</summary>
+        public Store(Dictionary<string, List<QuestionModel>> banks, string file = null)
         {
             _banks = banks;
+            _file = file;
+            if (file == null || !File.Exists(file))
+                return;
+            var saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(file));
+            foreach (var account in saved.Passwords)
+                _passwords[account.Key] = account.Value;
+            foreach (var token in saved.Tokens)
+                _tokens[token.Key] = token.Value;
+        }
+
+        /// <summary>Writes the accounts and tokens to the store file, if there is one; called under the lock.</summary>
+        private void Save()
+        {
+            if (_file != null)
+                File.WriteAllText(_file, JsonSerializer.Serialize(new Saved { Passwords = _passwords, Tokens = _tokens }));
         }
 
         private static string NewSecret(int bytes)
@@ -34,6 +60,7 @@ namespace SOLNONEX.Firearm.ApiServer
                 if (_passwords.ContainsKey(login))
                     return Fail("Konto o podanym adresie email już istnieje.");
                 _passwords[login] = password;
+                Save();
                 return Ok("Konto zostało utworzone.");
             }
         }
@@ -48,6 +75,7 @@ namespace SOLNONEX.Firearm.ApiServer
                     return null;
                 var token = NewSecret(24);
                 _tokens[token] = expires;
+                Save();
                 return token;
             }
         }
@@ -81,6 +109,7 @@ namespace SOLNONEX.Firearm.ApiServer
                     return Fail("Podaj nowe hasło.");
                 _codes.Remove(login);
                 _passwords[login] = password;
+                Save();
                 return Ok("Hasło zostało zmienione.");
             }
         }
@@ -92,6 +121,7 @@ namespace SOLNONEX.Firearm.ApiServer
                 if (login == null || !_passwords.ContainsKey(login))
                     return Fail("Nie znaleziono użytkownika.");
                 _passwords[login] = password;
+                Save();
                 return Ok("Dane użytkownika zostały zapisane.");
             }
         }
@@ -103,6 +133,7 @@ namespace SOLNONEX.Firearm.ApiServer
                 if (login == null || !_passwords.Remove(login))
                     return Fail("Nie znaleziono użytkownika.");
                 _codes.Remove(login);
+                Save();
                 return Ok("Użytkownik został usunięty.");
             }
         }

@@ -22,7 +22,8 @@ namespace SOLNONEX.Firearm.Tests
     public sealed class AppSession : IDisposable
     {
         private readonly SynchronizationContext _previousContext = SynchronizationContext.Current;
-        private readonly WebApplication _server;
+        private WebApplication _server;
+        private readonly string _address;
 
         public StringWriter Mail { get; } = new StringWriter();
         public StringWriter Opened { get; } = new StringWriter();
@@ -34,10 +35,24 @@ namespace SOLNONEX.Firearm.Tests
         public AppSession()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
-            _server = ApiServer.ApiServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default", "Warning" }, Mail);
+            _address = StartServer("http://127.0.0.1:0");
+            Environment.SetEnvironmentVariable("SOLNONEX_API_URL", _address + "/");
+        }
+
+        /// <summary>Starts the stub server on the given address, its accounts and tokens kept in the temp folder.</summary>
+        private string StartServer(string url)
+        {
+            var args = new[] { "--urls", url, "--Logging:LogLevel:Default", "Warning", "--StoreFile", Path.Combine(_tempFolder, "store.json") };
+            _server = ApiServer.ApiServer.Build(args, Mail);
             Task.Run(() => _server.StartAsync()).GetAwaiter().GetResult();
-            var address = _server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-            Environment.SetEnvironmentVariable("SOLNONEX_API_URL", address + "/");
+            return _server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+        }
+
+        /// <summary>Stops the stub server and starts a new one on the same address, as a new run of start-app.sh does.</summary>
+        public void RestartServer()
+        {
+            Task.Run(() => _server.StopAsync()).GetAwaiter().GetResult();
+            StartServer(_address);
         }
 
         /// <summary>Starts the app as a new process would: no token in memory, the saved files kept.</summary>

@@ -123,9 +123,15 @@ namespace SOLNONEX.Firearm.Tests
             session.OpenLoginPage();
             session.LogIn("ola@example.pl", "tajne12");
 
+            session.RestartServer();
             session.Start();
             Assert.Contains("<LogoutButton>", session.Screen);
             Assert.DoesNotContain("[Zamknij]", session.Screen);
+            session.Tap("TestAllQuestionsButton");
+            session.Tap("TestType1Button");
+            Assert.StartsWith("== CategoriesPage\nKATEGORIE\n<BackButton>\n[", session.Screen);
+            session.Tap("BackButton");
+            session.Tap("BackButton");
 
             session.Tap("LogoutButton");
             session.Alert("Czy chcesz się wylogować?", "Nie");
