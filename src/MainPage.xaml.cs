@@ -85,7 +85,7 @@ namespace SOLNONEX.Firearm
 								await DependencyService.Get<ISaveAndLoad>().SaveTextAsync ("UserData.data", JsonConvert.SerializeObject (
 									new UserAccount {
 										Email = chkSaveLogonData.IsChecked ? txtLogin.Text : new UserAccount ().Email,
-										UserPassword = chkSaveLogonData.IsChecked ? txtPassword.Text : new UserAccount ().UserPassword,
+										UserPassword = new UserAccount ().UserPassword,
 										SaveLogonData = chkSaveLogonData.IsChecked ? true : new UserAccount ().SaveLogonData
 									}));
 								await DependencyService.Get<ISaveAndLoad>().SaveTextAsync ("UserToken.data", JsonConvert.SerializeObject (App.Token));
@@ -94,7 +94,7 @@ namespace SOLNONEX.Firearm
 								DependencyService.Get<ISaveAndLoad>().SaveText ("UserData.data", JsonConvert.SerializeObject (
 									new UserAccount {
 										Email = chkSaveLogonData.IsChecked ? txtLogin.Text : new UserAccount ().Email,
-										UserPassword = chkSaveLogonData.IsChecked ? txtPassword.Text : new UserAccount ().UserPassword,
+										UserPassword = new UserAccount ().UserPassword,
 										SaveLogonData = chkSaveLogonData.IsChecked ? true : new UserAccount ().SaveLogonData
 									}));
 								DependencyService.Get<ISaveAndLoad>().SaveText ("UserToken.data", JsonConvert.SerializeObject (App.Token));
@@ -105,7 +105,7 @@ namespace SOLNONEX.Firearm
 							await DisplayAlert ("Uwaga", "Podany Email lub Hasło nie są prawidłowe.", "OK");
 						}
 					} catch (Exception ex) {
-						await DisplayAlert ("Uwaga", "Podany Email lub Hasło nie są prawidłowe.", "OK");
+						await DisplayAlert ("Uwaga", "Logowanie nie powiodło się.", "OK");
 					} finally {
 						LoaderView.IsVisible = false;
 					}

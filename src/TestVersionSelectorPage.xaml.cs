@@ -91,66 +91,73 @@ namespace SOLNONEX.Firearm
 				else
 				{
 					LoaderView.IsVisible = true;
-					// All five banks are loaded, each one downloading if its cache is missing,
-					// before the test kind is looked at. So the first tap can need every bank to
-					// be reachable, not just the one used.
-					var questions = await GetQuestions();
-					var questionsPZSS = await GetPZSSQuestions();
-					var questionsPZL = await GetPZLQuestions();
-					var questionsPPP = await GetPPPQuestions();
-					var questionsPS = await GetPSQuestions();
+					try
+					{
+						// All five banks are loaded, each one downloading if its cache is missing,
+						// before the test kind is looked at. So the first tap can need every bank to
+						// be reachable, not just the one used.
+						var questions = await GetQuestions();
+						var questionsPZSS = await GetPZSSQuestions();
+						var questionsPZL = await GetPZLQuestions();
+						var questionsPPP = await GetPPPQuestions();
+						var questionsPS = await GetPSQuestions();
 
 
-					if(_testKind == TestKindType.Collectors)
-					{
-						// The categories list is fetched from the server each time, using the
-						// current token. It is not read from the local cache.
-						await Navigation.PushAsync(new CategoriesPage(new TestModel()
+						if(_testKind == TestKindType.Collectors)
 						{
-							CurrentIndex = 0, 
-							Questions = questions, 
-							Range = questions.Count, 
-							Version = TestVersionType.AllQuestions
-						}, _testKind, _testKind == TestKindType.Collectors ? await _questionsWebService.FindCollectorsPermissionQuestionsCategories(App.Token.access_token) : await _questionsWebService.FindPzssquestionsCategories(App.Token.access_token)));
-					}
-					else if(_testKind == TestKindType.PZL)
-					{
-						await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							// The categories list is fetched from the server each time, using the
+							// current token. It is not read from the local cache.
+							await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							{
+								CurrentIndex = 0, 
+								Questions = questions, 
+								Range = questions.Count, 
+								Version = TestVersionType.AllQuestions
+							}, _testKind, _testKind == TestKindType.Collectors ? await _questionsWebService.FindCollectorsPermissionQuestionsCategories(App.Token.access_token) : await _questionsWebService.FindPzssquestionsCategories(App.Token.access_token)));
+						}
+						else if(_testKind == TestKindType.PZL)
 						{
-							CurrentIndex = 0, 
-							Questions = questionsPZL, 
-							Range = questions.Count, 
-							Version = TestVersionType.AllQuestions
-						}, _testKind, await _questionsWebService.FindPZLQuestionsCategories(App.Token.access_token)));
-					}
-					else if(_testKind == TestKindType.PPP)
-					{
-						//none here yet. will display info
-						await DisplayAlert("Informacja", "Baza pytań w trakcie opracowywania.", "OK");
-					}
-					else if(_testKind == TestKindType.PS)
-					{
-						await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							{
+								CurrentIndex = 0, 
+								Questions = questionsPZL, 
+								Range = questionsPZL.Count, 
+								Version = TestVersionType.AllQuestions
+							}, _testKind, await _questionsWebService.FindPZLQuestionsCategories(App.Token.access_token)));
+						}
+						else if(_testKind == TestKindType.PPP)
 						{
-							CurrentIndex = 0, 
-							Questions = questionsPS, 
-							Range = questions.Count, 
-							Version = TestVersionType.AllQuestions
-						}, _testKind, await _questionsWebService.FindPsQuestionsCategories(App.Token.access_token)));
-					}
-					else //pzss questions
-					{
-						await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							//none here yet. will display info
+							await DisplayAlert("Informacja", "Baza pytań w trakcie opracowywania.", "OK");
+						}
+						else if(_testKind == TestKindType.PS)
 						{
-							CurrentIndex = 0, 
-							Questions = ConvertPZSSQuestions(questionsPZSS), 
-							Range = questions.Count, 
-							Version = TestVersionType.AllQuestions
-						}, _testKind, _testKind == TestKindType.Collectors ? await _questionsWebService.FindCollectorsPermissionQuestionsCategories(App.Token.access_token) : await _questionsWebService.FindPzssquestionsCategories(App.Token.access_token))
-						);
+							await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							{
+								CurrentIndex = 0, 
+								Questions = questionsPS, 
+								Range = questionsPS.Count, 
+								Version = TestVersionType.AllQuestions
+							}, _testKind, await _questionsWebService.FindPsQuestionsCategories(App.Token.access_token)));
+						}
+						else //pzss questions
+						{
+							await Navigation.PushAsync(new CategoriesPage(new TestModel()
+							{
+								CurrentIndex = 0, 
+								Questions = ConvertPZSSQuestions(questionsPZSS), 
+								Range = questionsPZSS.Count, 
+								Version = TestVersionType.AllQuestions
+							}, _testKind, _testKind == TestKindType.Collectors ? await _questionsWebService.FindCollectorsPermissionQuestionsCategories(App.Token.access_token) : await _questionsWebService.FindPzssquestionsCategories(App.Token.access_token))
+							);
+						}
 					}
-					// Runs only after the pushed page's PushAsync completes. It is not reached if
-					// an earlier await throws.
+					catch(Exception)
+					{
+						await DisplayAlert("Uwaga", "Nie udało się pobrać pytań.", "OK");
+					}
+					// Runs only after the pushed page's PushAsync completes, or after the alert
+					// when a download or a save failed.
 					LoaderView.IsVisible = false;
 				}
 			};
@@ -167,67 +174,74 @@ namespace SOLNONEX.Firearm
 				{
 					LoaderView.IsVisible = true;
 
-					// Same loading order as the study handler. All banks are read or fetched
-					// first, so a missing cache for any kind triggers its own download.
-					var questions = await GetQuestions();
-					var questionsPZSS = await GetPZSSQuestions();
-					var questionsPZL = await GetPZLQuestions();
-					var questionsPPP = await GetPPPQuestions();
-					var questionsPS = await GetPSQuestions();
+					try
+					{
+						// Same loading order as the study handler. All banks are read or fetched
+						// first, so a missing cache for any kind triggers its own download.
+						var questions = await GetQuestions();
+						var questionsPZSS = await GetPZSSQuestions();
+						var questionsPZL = await GetPZLQuestions();
+						var questionsPPP = await GetPPPQuestions();
+						var questionsPS = await GetPSQuestions();
 
-					if(_testKind == TestKindType.Collectors)
-					{
-						// Shuffling works in place on the list just loaded. Take(10) then gives
-						// ten random questions, or all of them if the bank holds fewer than ten.
-						// The cached file is not changed.
-						Shuffle<QuestionsViewModel>(questions);
-						await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+						if(_testKind == TestKindType.Collectors)
 						{
-							CurrentIndex = 0,
-							Questions = questions.Take(10).ToList(),
-							Range = 10,
-							Version = TestVersionType.Exam
-						}));
-					}
-					else if(_testKind == TestKindType.PZL)
-					{
-						Shuffle<QuestionsViewModel>(questionsPZL);
-						await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							// Shuffling works in place on the list just loaded. Take(10) then gives
+							// ten random questions, or all of them if the bank holds fewer than ten.
+							// The cached file is not changed.
+							Shuffle<QuestionsViewModel>(questions);
+							await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							{
+								CurrentIndex = 0,
+								Questions = questions.Take(10).ToList(),
+								Range = 10,
+								Version = TestVersionType.Exam
+							}));
+						}
+						else if(_testKind == TestKindType.PZL)
 						{
-							CurrentIndex = 0,
-							Questions = questionsPZL.Take(10).ToList(),
-							Range = 10,
-							Version = TestVersionType.Exam
-						}));
-					}
-					else if(_testKind == TestKindType.PPP)
-					{
-						//none here yet. will display info
-						await DisplayAlert("Informacja", "Baza pytań w trakcie opracowywania.", "OK");
-					}
-					else if(_testKind == TestKindType.PS)
-					{
-						Shuffle<QuestionsViewModel>(questionsPS);
-						await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							Shuffle<QuestionsViewModel>(questionsPZL);
+							await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							{
+								CurrentIndex = 0,
+								Questions = questionsPZL.Take(10).ToList(),
+								Range = 10,
+								Version = TestVersionType.Exam
+							}));
+						}
+						else if(_testKind == TestKindType.PPP)
 						{
-							CurrentIndex = 0,
-							Questions = questionsPS.Take(10).ToList(),
-							Range = 10,
-							Version = TestVersionType.Exam
-						}));
-					}
-					else //pzss questions
-					{
-						// PZSS questions are shuffled before the first ten are copied through
-						// ConvertPZSSQuestions. Only the ten that are kept get converted.
-						Shuffle<QuestionsViewModel>(questionsPZSS);
-						await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							//none here yet. will display info
+							await DisplayAlert("Informacja", "Baza pytań w trakcie opracowywania.", "OK");
+						}
+						else if(_testKind == TestKindType.PS)
 						{
-							CurrentIndex = 0,
-							Questions = ConvertPZSSQuestions(questionsPZSS.Take(10).ToList()),
-							Range = 10,
-							Version = TestVersionType.Exam
-						}));
+							Shuffle<QuestionsViewModel>(questionsPS);
+							await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							{
+								CurrentIndex = 0,
+								Questions = questionsPS.Take(10).ToList(),
+								Range = 10,
+								Version = TestVersionType.Exam
+							}));
+						}
+						else //pzss questions
+						{
+							// PZSS questions are shuffled before the first ten are copied through
+							// ConvertPZSSQuestions. Only the ten that are kept get converted.
+							Shuffle<QuestionsViewModel>(questionsPZSS);
+							await Navigation.PushAsync(new QuestionDetailsPage(new TestModel()
+							{
+								CurrentIndex = 0,
+								Questions = ConvertPZSSQuestions(questionsPZSS.Take(10).ToList()),
+								Range = 10,
+								Version = TestVersionType.Exam
+							}));
+						}
+					}
+					catch(Exception)
+					{
+						await DisplayAlert("Uwaga", "Nie udało się pobrać pytań.", "OK");
 					}
 
 					LoaderView.IsVisible = false;
@@ -316,8 +330,8 @@ namespace SOLNONEX.Firearm
 		{
 			LoaderView.IsVisible = true;
 
-			// Any exception from the downloads or the saves is caught by the empty catch and
-			// discarded. The alert below then runs either way.
+			// Any exception from the downloads or the saves is caught below, and the user is told
+			// that the update failed instead of the success alert.
 			try
 			{
 				// All five banks are downloaded and serialized before anything is written. A
@@ -356,11 +370,14 @@ namespace SOLNONEX.Firearm
 					DependencyService.Get<ISaveAndLoad>().SaveText("PPPQuestions.data", pppQuestions);
 					DependencyService.Get<ISaveAndLoad>().SaveText("PSQuestions.data", psQuestions);
 				}
+
+				await DisplayAlert("Informacja", "Baza danych została zaktualizowana.", "OK");
 			}
-			catch{}
+			catch
+			{
+				await DisplayAlert("Uwaga", "Nie udało się zaktualizować bazy danych.", "OK");
+			}
 
-
-			await DisplayAlert("Informacja", "Baza danych została zaktualizowana.", "OK");
 			LoaderView.IsVisible = false;
 		}
 

@@ -51,9 +51,12 @@ namespace SOLNONEX.Firearm.Tests
         /// <summary>Stops the stub server and starts a new one on the same address, as a new run of start-app.sh does.</summary>
         public void RestartServer()
         {
-            Task.Run(() => _server.StopAsync()).GetAwaiter().GetResult();
+            StopServer();
             StartServer(_address);
         }
+
+        /// <summary>Stops the stub server, so that the app's calls fail as they do offline.</summary>
+        public void StopServer() => Task.Run(() => _server.StopAsync()).GetAwaiter().GetResult();
 
         /// <summary>Starts the app as a new process would: no token in memory, the saved files kept.</summary>
         public Phone Start()
@@ -142,7 +145,7 @@ namespace SOLNONEX.Firearm.Tests
             Phone?.Stop();
             App.Token = null;
             SynchronizationContext.SetSynchronizationContext(_previousContext);
-            Task.Run(() => _server.StopAsync()).GetAwaiter().GetResult();
+            StopServer();
             Environment.SetEnvironmentVariable("SOLNONEX_API_URL", null);
             Directory.Delete(_tempFolder, true);
         }

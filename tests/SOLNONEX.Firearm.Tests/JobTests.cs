@@ -83,7 +83,8 @@ namespace SOLNONEX.Firearm.Tests
 
             session.AssertTop<MainPage>();
             Assert.Contains("txtLogin: ewa@example.pl", session.Screen);
-            Assert.Contains("txtPassword: *******", session.Screen);
+            Assert.Contains("txtPassword: \n", session.Screen);
+            Assert.DoesNotContain("tajne12", session.File("UserData.data"));
         }
 
         [Fact]
@@ -260,11 +261,21 @@ namespace SOLNONEX.Firearm.Tests
         }
 
         [Fact]
-        public void Update_SavesAllFiveBanks()
+        public void Update_SavesAllFiveBanks_OfflineTapsAlertTheFailure()
         {
             using var session = new AppSession();
             session.StartLoggedIn();
             session.Tap("TestAllQuestionsButton");
+            session.StopServer();
+            session.Tap("TestType1Button");
+            session.Alert("Nie udało się pobrać pytań.");
+            session.Tap("TestType2Button");
+            session.Alert("Nie udało się pobrać pytań.");
+            Assert.DoesNotContain("(loading)", session.Screen);
+            session.Tap("SyncButton");
+            session.Alert("Nie udało się zaktualizować bazy danych.");
+
+            session.RestartServer();
             session.Tap("SyncButton");
             session.Alert("Baza danych została zaktualizowana.");
 
