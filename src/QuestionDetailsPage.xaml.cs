@@ -98,17 +98,17 @@ namespace SOLNONEX.Firearm
                 lblTitle.Text = string.Format("EGZAMIN ({0}/{1})", _test.CurrentIndex + 1, _test.Questions.Count);
 
             if (_test.CurrentIndex == 0 || _test.Version == TestVersionType.Exam)
-                prevImage.Source = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_standard_prev.png", typeof(SOLNONEX.Firearm.App).GetTypeInfo().Assembly);
+                prevImage.Source = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_standard_prev.png", typeof(App).GetTypeInfo().Assembly);
 
             // On the last practice question the next button becomes the check button.
             if (_test.CurrentIndex == _test.Range - 1 && _test.Version == TestVersionType.AllQuestions)
             {
-                nextImage.Source = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_standard.png", typeof(SOLNONEX.Firearm.App).GetTypeInfo().Assembly);
+                nextImage.Source = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_standard.png", typeof(App).GetTypeInfo().Assembly);
                 lblNext.Text = "SPRAWDŹ";
             }
 
             if (_test.CurrentIndex == _test.Range - 1 && _test.Version == TestVersionType.Exam)
-                nextImage.Source = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_standard_prev.png", typeof(SOLNONEX.Firearm.App).GetTypeInfo().Assembly);
+                nextImage.Source = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_standard_prev.png", typeof(App).GetTypeInfo().Assembly);
 
             var backTapGesture = new TapGestureRecognizer();
             backTapGesture.Tapped += async (s, e) => {
@@ -338,7 +338,7 @@ namespace SOLNONEX.Firearm
         /// </summary>
         void SetAnswerButton(Button button)
         {
-            _answer = button.Text.ToString();
+            _answer = button.Text;
 
             AnswerAButton.BackgroundColor = Color.Silver;
             AnswerBButton.BackgroundColor = Color.Silver;
@@ -352,28 +352,28 @@ namespace SOLNONEX.Firearm
         {
             // The handlers ignore sender and always use their own button, which lets the
             // constructor and the label taps call them with null.
-            Button button = (Button)AnswerAButton;
+            Button button = AnswerAButton;
             if (button != null)
                 SetAnswerButton(button);
         }
 
         void AnswerBButton_Clicked(object sender, EventArgs e)
         {
-            Button button = (Button)AnswerBButton;
+            Button button = AnswerBButton;
             if (button != null)
                 SetAnswerButton(button);
         }
 
         void AnswerCButton_Clicked(object sender, EventArgs e)
         {
-            Button button = (Button)AnswerCButton;
+            Button button = AnswerCButton;
             if (button != null)
                 SetAnswerButton(button);
         }
 
         void AnswerDButton_Clicked(object sender, EventArgs e)
         {
-            Button button = (Button)AnswerDButton;
+            Button button = AnswerDButton;
             if (button != null)
                 SetAnswerButton(button);
         }
