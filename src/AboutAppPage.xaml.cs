@@ -51,13 +51,13 @@ namespace SOLNONEX.Firearm
                 Text = "Aplikacja mobilna została wykonana na zlecenie ",
                 ForegroundColor =  Color.FromHex("a8a7a8"),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
-                FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]});
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]});
 
-            formattedString.Spans.Add(new Span() { Text = "Klubu Przykładowego ", ForegroundColor = Color.FromHex("cf213a"), FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)), FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]});
+            formattedString.Spans.Add(new Span() { Text = "Klubu Przykładowego ", ForegroundColor = Color.FromHex("cf213a"), FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)), FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]});
 
-            formattedString.Spans.Add(new Span() { Text = "przez firmę ", ForegroundColor = Color.FromHex("a8a7a8"), FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]});
-            formattedString.Spans.Add(new Span() { Text = "Przykładowa Firma Informatyczna", ForegroundColor = Color.FromHex("cf213a"), FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)), FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]});
-            formattedString.Spans.Add(new Span() { Text = ", która zajmuje się tworzeniem oprogramowania komputerowego oraz utrzymaniem i rozwojem systemów informatycznych.", ForegroundColor = Color.FromHex("a8a7a8"), FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]});
+            formattedString.Spans.Add(new Span() { Text = "przez firmę ", ForegroundColor = Color.FromHex("a8a7a8"), FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]});
+            formattedString.Spans.Add(new Span() { Text = "Przykładowa Firma Informatyczna", ForegroundColor = Color.FromHex("cf213a"), FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)), FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]});
+            formattedString.Spans.Add(new Span() { Text = ", która zajmuje się tworzeniem oprogramowania komputerowego oraz utrzymaniem i rozwojem systemów informatycznych.", ForegroundColor = Color.FromHex("a8a7a8"), FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]});
             companyDesc.FormattedText = formattedString;
         }
 

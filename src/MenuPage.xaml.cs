@@ -53,7 +53,7 @@ namespace SOLNONEX.Firearm
         {
             base.OnSizeAllocated(width, height);
 
-            IconSize = (((width) - 88) / 2 > (Device.RuntimePlatform=="UWP" ? 120 : 140) ? (Device.RuntimePlatform == "UWP" ? 120 : 140) : (width - 88) / 2);
+            IconSize = (((width) - 88) / 2 > (Device.RuntimePlatform == Device.UWP ? 120 : 140) ? (Device.RuntimePlatform == Device.UWP ? 120 : 140) : (width - 88) / 2);
             
             // The page is its own binding source, so the XAML can bind to IconSize.
             this.BindingContext = this;
@@ -170,21 +170,21 @@ namespace SOLNONEX.Firearm
                 Text = "Dla ubiegających się o broń do celów sportowych, kolekcjonerskich i do celów łowieckich. Darmowe testy i ćwiczenia do egzaminu na patent oraz do egzaminu kolekcjonerskiego zdawanego przed Policją zapewniony przez najpopularniejszy ogólnopolski klub strzelecki - ",
                 ForegroundColor = Color.FromHex("000000"),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
-                FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]
             });
             opisAplikacji.Spans.Add(new Span
             {
                 Text = "Klub Sportowy Przykład. ",
                 ForegroundColor = Color.FromHex("cf213a"),
                 FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)),
-                FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]
             });
             opisAplikacji.Spans.Add(new Span
             {
                 Text = "Aplikacja zawiera aktualne pytania egzaminacyjne na egzamin teoretyczny dla broni kolekcjonerskiej, sportowej, oraz na egzamin - test dla kandydata (egzamin mający na celu uzyskanie podstawowych uprawnień do wykonywania polowania) - niezbędny do uzyskania pozwolenia na broń do celów łowieckich.",
                 ForegroundColor = Color.FromHex("000000"),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
-                FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["NormalFont"]
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["NormalFont"]
             });
             lblAppDesc.FormattedText = opisAplikacji;
             // Named sizes are doubles; the cast truncates them to whole points.

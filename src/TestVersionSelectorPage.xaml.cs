@@ -8,7 +8,6 @@ namespace SOLNONEX.Firearm
 
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
-	using Xamarin.Forms;
 
 	using SOLNONEX.Firearm.Services.Web;
 	using SOLNONEX.Firearm.Models;
@@ -679,7 +678,7 @@ namespace SOLNONEX.Firearm
 			// UWP. Width 300 gives 106, which is used as it is.
 			var gridWidth = (width - 88)/2;
 
-			IconSize = (gridWidth > (Device.RuntimePlatform == "UWP" ? 120 : 140)) ? (Device.RuntimePlatform == "UWP" ? 120 : 140) : gridWidth;
+			IconSize = (gridWidth > (Device.RuntimePlatform == Device.UWP ? 120 : 140)) ? (Device.RuntimePlatform == Device.UWP ? 120 : 140) : gridWidth;
 
 			// Binding to itself lets the XAML read IconSize. Setting the context again after
 			// IconSize changes refreshes those bindings, because the property raises no change
