@@ -32,14 +32,14 @@ namespace SOLNONEX.Firearm
             };
             BackButton.GestureRecognizers.Add(BackButtonImageTapGestureRecognizer);
 
-            var YourPasswordImageTapGestureRecognizer = new TapGestureRecognizer()
+            var companyWWWTapGestureRecognizer = new TapGestureRecognizer()
             {
             };
-            YourPasswordImageTapGestureRecognizer.Tapped += (s, e) =>
+            companyWWWTapGestureRecognizer.Tapped += (s, e) =>
             {
                 Xamarin.Forms.Device.OpenUri(new System.Uri("http://www.softwarehouse.example/"));
             };
-            btnMPEDWWW.GestureRecognizers.Add(YourPasswordImageTapGestureRecognizer);
+            btnMPEDWWW.GestureRecognizers.Add(companyWWWTapGestureRecognizer);
 
             // GetNamedSize returns a double; the cast drops the fraction, so the button gets a
             // whole-number medium size.

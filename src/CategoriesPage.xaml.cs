@@ -86,8 +86,8 @@ namespace SOLNONEX.Firearm
                     ImageSource = ImageSource.FromResource("SOLNONEX.Firearm.Assets.button_red.png", typeof(App).GetTypeInfo().Assembly),
                 };
 
-                var tapGestureRecognizer1 = new TapGestureRecognizer();
-                tapGestureRecognizer1.Tapped += async (s, e) =>
+                var clearTapGestureRecognizer = new TapGestureRecognizer();
+                clearTapGestureRecognizer.Tapped += async (s, e) =>
                 {
                     // The platform service reports whether it saves asynchronously; either path
                     // overwrites the history file with an empty string.
@@ -102,7 +102,7 @@ namespace SOLNONEX.Firearm
                     await DisplayAlert("Informacja", "Historia została usunięta.", "OK");
                 };
 
-                clearButton.GestureRecognizers.Add(tapGestureRecognizer1);
+                clearButton.GestureRecognizers.Add(clearTapGestureRecognizer);
 
                 CategoriesList.Children.Add(clearButton);
 
@@ -136,14 +136,14 @@ namespace SOLNONEX.Firearm
 
             BackButton.GestureRecognizers.Add(tapGestureRecognizer);
 
-            var tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Tapped += (s, e) =>
+            var wwwTapGestureRecognizer = new TapGestureRecognizer();
+            wwwTapGestureRecognizer.Tapped += (s, e) =>
             {
                 // The whole footer grid is the tap target for opening the club website.
                 Device.OpenUri(new Uri(@"http://www.club-portal.example/"));
             };
 
-            generalWWWButton.GestureRecognizers.Add(tapGestureRecognizer2);
+            generalWWWButton.GestureRecognizers.Add(wwwTapGestureRecognizer);
         }
     }
 }

@@ -63,14 +63,14 @@ namespace SOLNONEX.Firearm
  
 				lblRegistrationText.FormattedText = registrationText;
 
-				var tapChangePasswordImage = new TapGestureRecognizer ();
-				tapChangePasswordImage.Tapped += async (s, e) => {
+				var tapChangePassword = new TapGestureRecognizer ();
+				tapChangePassword.Tapped += async (s, e) => {
 					await Navigation.PushAsync (new ChangePasswordPage ());
 				};
-				ChangePasswordButton.GestureRecognizers.Add (tapChangePasswordImage);
+				ChangePasswordButton.GestureRecognizers.Add (tapChangePassword);
 
-				var tapGestureRecognizer = new TapGestureRecognizer ();
-				tapGestureRecognizer.Tapped += async (s, e) => {
+				var tapSignIn = new TapGestureRecognizer ();
+				tapSignIn.Tapped += async (s, e) => {
 					LoaderView.IsVisible = true;
 					try {
 						try {
@@ -111,16 +111,16 @@ namespace SOLNONEX.Firearm
 					}
 
 				};
-				btnSignIn.GestureRecognizers.Add (tapGestureRecognizer);
+				btnSignIn.GestureRecognizers.Add (tapSignIn);
 
 				var chkTapGesture = new TapGestureRecognizer ();
 				chkTapGesture.Tapped += (s, e) => {
-					var x = s as CustomCheckbox;
-					if (x != null) {
-						if (x.IsChecked)
-							x.IsChecked = false;
+					var checkbox = s as CustomCheckbox;
+					if (checkbox != null) {
+						if (checkbox.IsChecked)
+							checkbox.IsChecked = false;
 						else
-							x.IsChecked = true;
+							checkbox.IsChecked = true;
 					}
 				};
 				chkSaveLogonData.GestureRecognizers.Add (chkTapGesture);

@@ -91,21 +91,21 @@ namespace SOLNONEX.Firearm
             };
             BackButton.GestureRecognizers.Add(tapBackButton);
 
-            TapGestureRecognizer tapRecognizer = new TapGestureRecognizer();
-            tapRecognizer.Tapped += async (s, e) => {
+            TapGestureRecognizer tapCollectorsRecognizer = new TapGestureRecognizer();
+            tapCollectorsRecognizer.Tapped += async (s, e) => {
                 await Navigation.PushAsync(new TestVersionSelectorPage(TestKindType.Collectors));
             };
-            TestAllQuestionsButton.GestureRecognizers.Add(tapRecognizer);
+            TestAllQuestionsButton.GestureRecognizers.Add(tapCollectorsRecognizer);
 
-            TapGestureRecognizer tapRecognizer2 = new TapGestureRecognizer();
-            tapRecognizer2.Tapped += async (s, e) => {
+            TapGestureRecognizer tapPZSSRecognizer = new TapGestureRecognizer();
+            tapPZSSRecognizer.Tapped += async (s, e) => {
                 await Navigation.PushAsync(new TestVersionSelectorPage(TestKindType.PZSS));
             };
-            TestExamButton.GestureRecognizers.Add(tapRecognizer2);
+            TestExamButton.GestureRecognizers.Add(tapPZSSRecognizer);
 
-            TapGestureRecognizer tapLogoRecognizer = new TapGestureRecognizer();
+            TapGestureRecognizer tapLogoutRecognizer = new TapGestureRecognizer();
             // Logging out asks for confirmation first and clears both the in-memory and the saved token.
-            tapLogoRecognizer.Tapped += async (s, e) => {
+            tapLogoutRecognizer.Tapped += async (s, e) => {
                 if (await DisplayAlert("Pytanie", "Czy chcesz się wylogować?", "Tak", "Nie"))
                 {
                     App.Token = null;
@@ -116,7 +116,7 @@ namespace SOLNONEX.Firearm
                     LogoutButton.IsVisible = false;
                 }
             };
-            LogoutButton.GestureRecognizers.Add(tapLogoRecognizer);
+            LogoutButton.GestureRecognizers.Add(tapLogoutRecognizer);
 
 
             TapGestureRecognizer tapHowToStart = new TapGestureRecognizer();

@@ -95,7 +95,7 @@ namespace SOLNONEX.Firearm
 						// All five banks are loaded, each one downloading if its cache is missing,
 						// before the test kind is looked at. So the first tap can need every bank to
 						// be reachable, not just the one used.
-						var questions = await GetQuestions();
+						var questions = await GetCollectorsQuestions();
 						var questionsPZSS = await GetPZSSQuestions();
 						var questionsPZL = await GetPZLQuestions();
 						var questionsPPP = await GetPPPQuestions();
@@ -177,7 +177,7 @@ namespace SOLNONEX.Firearm
 					{
 						// Same loading order as the study handler. All banks are read or fetched
 						// first, so a missing cache for any kind triggers its own download.
-						var questions = await GetQuestions();
+						var questions = await GetCollectorsQuestions();
 						var questionsPZSS = await GetPZSSQuestions();
 						var questionsPZL = await GetPZLQuestions();
 						var questionsPPP = await GetPPPQuestions();
@@ -298,17 +298,17 @@ namespace SOLNONEX.Firearm
 		/// On FileNotFoundException this refreshes all banks and retries once. A second failure is
 		/// not caught here.
 		/// </summary>
-		private async Task<List<QuestionsViewModel>> GetQuestionsWithUpdate()
+		private async Task<List<QuestionsViewModel>> GetCollectorsQuestionsWithUpdate()
 		{
 			try
 			{
-				return await GetQuestions();
+				return await GetCollectorsQuestions();
 			}
 			catch(FileNotFoundException e)
 			{
 				// DoUpdate shows its own alert and hides the loader before the retry below runs.
 				await DoUpdate();
-				return await GetQuestions();
+				return await GetCollectorsQuestions();
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace SOLNONEX.Firearm
 			LoaderView.IsVisible = false;
 		}
 
-		private async Task<List<QuestionsViewModel>> GetQuestions()
+		private async Task<List<QuestionsViewModel>> GetCollectorsQuestions()
 		{
 			try
 			{
