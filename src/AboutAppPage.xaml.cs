@@ -21,9 +21,7 @@ namespace SOLNONEX.Firearm
             // hidden.
             NavigationPage.SetHasNavigationBar(this, false);
 
-            var BackButtonImageTapGestureRecognizer = new TapGestureRecognizer()
-            {
-            };
+            var BackButtonImageTapGestureRecognizer = new TapGestureRecognizer();
             BackButtonImageTapGestureRecognizer.Tapped += async (s, e) =>
             {
                 // Assumes the page was pushed onto a navigation stack; there is nothing to pop
@@ -32,9 +30,7 @@ namespace SOLNONEX.Firearm
             };
             BackButton.GestureRecognizers.Add(BackButtonImageTapGestureRecognizer);
 
-            var companyWWWTapGestureRecognizer = new TapGestureRecognizer()
-            {
-            };
+            var companyWWWTapGestureRecognizer = new TapGestureRecognizer();
             companyWWWTapGestureRecognizer.Tapped += (s, e) =>
             {
                 Xamarin.Forms.Device.OpenUri(new System.Uri("http://www.softwarehouse.example/"));

@@ -42,7 +42,7 @@ namespace SOLNONEX.Firearm
                     CustomButton btn = new CustomButton
                     {
                         FontSize = (int)Device.GetNamedSize(NamedSize.Default, typeof(Label)),
-                        Text = string.Format("{0} ({1})", category.Key, _test.Questions.Where(q => q.MasterCategory == category.Key).ToList().Count),
+                        Text = string.Format("{0} ({1})", category.Key, _test.Questions.Where(q => q.MasterCategory == category.Key).Count()),
                         ClassId = category.Key,
                         HeightRequest = 36,
                         VerticalOptions = LayoutOptions.Start,
@@ -63,7 +63,7 @@ namespace SOLNONEX.Firearm
                         {
                             CurrentIndex = 0,
                             Questions = _test.Questions.Where(q => q.MasterCategory == cat).ToList(),
-                            Range = _test.Questions.Where(q => q.MasterCategory == cat).ToList().Count,
+                            Range = _test.Questions.Where(q => q.MasterCategory == cat).Count(),
                             Version = _test.Version
                         };
 

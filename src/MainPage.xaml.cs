@@ -84,18 +84,16 @@ namespace SOLNONEX.Firearm
 							if (DependencyService.Get<ISaveAndLoad>().IsAcync()) {
 								await DependencyService.Get<ISaveAndLoad>().SaveTextAsync ("UserData.data", JsonConvert.SerializeObject (
 									new UserAccount {
-										Email = chkSaveLogonData.IsChecked ? txtLogin.Text : new UserAccount ().Email,
-										UserPassword = new UserAccount ().UserPassword,
-										SaveLogonData = chkSaveLogonData.IsChecked ? true : new UserAccount ().SaveLogonData
+										Email = chkSaveLogonData.IsChecked ? txtLogin.Text : null,
+										SaveLogonData = chkSaveLogonData.IsChecked
 									}));
 								await DependencyService.Get<ISaveAndLoad>().SaveTextAsync ("UserToken.data", JsonConvert.SerializeObject (App.Token));
 								await Navigation.PushAsync (new MenuPage ());
 							} else {
 								DependencyService.Get<ISaveAndLoad>().SaveText ("UserData.data", JsonConvert.SerializeObject (
 									new UserAccount {
-										Email = chkSaveLogonData.IsChecked ? txtLogin.Text : new UserAccount ().Email,
-										UserPassword = new UserAccount ().UserPassword,
-										SaveLogonData = chkSaveLogonData.IsChecked ? true : new UserAccount ().SaveLogonData
+										Email = chkSaveLogonData.IsChecked ? txtLogin.Text : null,
+										SaveLogonData = chkSaveLogonData.IsChecked
 									}));
 								DependencyService.Get<ISaveAndLoad>().SaveText ("UserToken.data", JsonConvert.SerializeObject (App.Token));
 								await Navigation.PushAsync (new MenuPage ());

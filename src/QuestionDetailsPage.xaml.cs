@@ -26,7 +26,7 @@ namespace SOLNONEX.Firearm
             // stack the older one is removed. This keeps a single question page under the current
             // one, and Back leads out of the quiz instead of through every visited question.
             var existingPages = Navigation.NavigationStack.Where(entry => entry.GetType() == this.GetType()).ToList();
-            if (existingPages.Count() > 1)
+            if (existingPages.Count > 1)
             {
                 var pageToRemove = existingPages.FirstOrDefault();
                 if (pageToRemove != null)
