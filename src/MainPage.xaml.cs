@@ -102,7 +102,7 @@ namespace SOLNONEX.Firearm
 						} else {
 							await DisplayAlert ("Uwaga", "Podany Email lub Hasło nie są prawidłowe.", "OK");
 						}
-					} catch (Exception ex) {
+					} catch (Exception) {
 						await DisplayAlert ("Uwaga", "Logowanie nie powiodło się.", "OK");
 					} finally {
 						LoaderView.IsVisible = false;

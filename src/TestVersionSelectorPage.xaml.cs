@@ -304,7 +304,7 @@ namespace SOLNONEX.Firearm
 			{
 				return await GetCollectorsQuestions();
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				// DoUpdate shows its own alert and hides the loader before the retry below runs.
 				await DoUpdate();
@@ -318,7 +318,7 @@ namespace SOLNONEX.Firearm
 			{
 				return await GetPZSSQuestions();
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				await DoUpdate();
 				return await GetPZSSQuestions();
@@ -401,7 +401,7 @@ namespace SOLNONEX.Firearm
 				if(questions == null) throw new FileNotFoundException();
 				else return questions;
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				// Fallback: fetch the whole bank, save it under the same file name, then read it
 				// back from storage. The list returned is always the one that went through the
@@ -458,7 +458,7 @@ namespace SOLNONEX.Firearm
 				if(questions == null) throw new FileNotFoundException();
 				else return questions;
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				LoaderView.IsVisible = true;
 				var resultQuestions = await _questionsWebService.FindPZSSQuestionsFullData(App.Token.access_token);
@@ -511,7 +511,7 @@ namespace SOLNONEX.Firearm
 				if(questions == null) throw new FileNotFoundException();
 				else return questions;
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				LoaderView.IsVisible = true;
 				var resultQuestions = await _questionsWebService.FindPSQuestionsFullData(App.Token.access_token);
@@ -562,7 +562,7 @@ namespace SOLNONEX.Firearm
 				if(questions == null) throw new FileNotFoundException();
 				else return questions;
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				LoaderView.IsVisible = true;
 				var resultQuestions = await _questionsWebService.FindPZLQuestionsFullData(App.Token.access_token);
@@ -611,7 +611,7 @@ namespace SOLNONEX.Firearm
 				if(questions == null) throw new FileNotFoundException();
 				else return questions;
 			}
-			catch(FileNotFoundException e)
+			catch(FileNotFoundException)
 			{
 				LoaderView.IsVisible = true;
 				var resultQuestions = await _questionsWebService.FindPppQuestionsFullData(App.Token.access_token);
